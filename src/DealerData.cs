@@ -225,9 +225,9 @@ namespace PelvoDor.Services
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                throw new Exception(ex.Message);
             }
 
 
