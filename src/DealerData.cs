@@ -10,7 +10,6 @@ namespace PelvoDor.Services
     {
         public void Add(Dealer dealer)
         {
-            string sqlstr = string.Empty;
             SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Talralor"].ToString());
             con.Open();
             try

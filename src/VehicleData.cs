@@ -282,7 +282,6 @@ namespace PelvoDor.Services
                     using (SqlCommand sqlCmd = new SqlCommand("GetAllMakes", sqlCn))
                     {
                         sqlCmd.CommandType = CommandType.StoredProcedure;
-                        sqlCmd.CommandType = CommandType.StoredProcedure;
                         sqlCmd.Parameters.AddWithValue("@MODEL", model);
                         sqlCmd.Parameters.AddWithValue("@BODY", body);
                         sqlCmd.Parameters.AddWithValue("@PRICEMIN", pricemin);
