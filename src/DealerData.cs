@@ -100,7 +100,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (con.State > 0)
+                if (con.State != ConnectionState.Closed)
                 {
                     con.Close();
                 }
@@ -170,7 +170,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (con.State > 0)
+                if (con.State != ConnectionState.Closed)
                 {
                     con.Close();
                 }
@@ -232,7 +232,7 @@ namespace PelvoDor.Services
 
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -435,7 +435,7 @@ namespace PelvoDor.Services
 
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -469,7 +469,7 @@ namespace PelvoDor.Services
 
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -508,7 +508,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -542,7 +542,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }

@@ -80,7 +80,7 @@ namespace PelvoDor.Services
 
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -130,7 +130,7 @@ namespace PelvoDor.Services
 
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -198,7 +198,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -230,7 +230,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -268,7 +268,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -300,7 +300,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }
@@ -332,7 +332,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                if (cmd.Connection.State > 0)
+                if (cmd.Connection.State != ConnectionState.Closed)
                 {
                     cmd.Connection.Close();
                 }

@@ -70,8 +70,7 @@ namespace PelvoDor.Services
             }
             finally
             {
-                // ConnectionState.Closed is zero, so any nonzero state counts as open here.
-                if (cn.State > 0)
+                if (cn.State != ConnectionState.Closed)
                 { cn.Close(); }
             }
         }
