@@ -26,40 +26,40 @@ namespace PelvoDor.Services
             try
             {
                 cn.Open();
-                using (SqlCommand cmdupdthis = new SqlCommand("AddVehicle", cn))
+                using (SqlCommand sqlCmd = new SqlCommand("AddVehicle", cn))
                 {
-                    cmdupdthis.CommandType = CommandType.StoredProcedure;
-                    cmdupdthis.Parameters.AddWithValue("@DealerId", DealerId);
-                    cmdupdthis.Parameters.AddWithValue("@MMCode", MMCode);
-                    cmdupdthis.Parameters.AddWithValue("@VehcileVinNumber", vinnumber);
-                    cmdupdthis.Parameters.AddWithValue("@Make", Make);
-                    cmdupdthis.Parameters.AddWithValue("@Model", Model);
-                    cmdupdthis.Parameters.AddWithValue("@Condition", Condition);
-                    cmdupdthis.Parameters.AddWithValue("@Year", Year);
-                    cmdupdthis.Parameters.AddWithValue("@Transmission", Transmission);
-                    cmdupdthis.Parameters.AddWithValue("@Mileage", Mileage);
-                    cmdupdthis.Parameters.AddWithValue("@FuelType", FuelType);
-                    cmdupdthis.Parameters.AddWithValue("@Price", Price);
-                    cmdupdthis.Parameters.AddWithValue("@Extras", Extras);
-                    cmdupdthis.Parameters.AddWithValue("@Comments", Comments);
-                    cmdupdthis.Parameters.AddWithValue("@Seats", Seats);
-                    cmdupdthis.Parameters.AddWithValue("@Doors", Doors);
-                    cmdupdthis.Parameters.AddWithValue("@Colour", Colour);
-                    cmdupdthis.Parameters.AddWithValue("@DriveType", DriveType);
-                    cmdupdthis.Parameters.AddWithValue("@FuelCapacity", FuelCapacity);
-                    cmdupdthis.Parameters.AddWithValue("@EngineCapacity", EngineCapacity);
-                    cmdupdthis.Parameters.AddWithValue("@EnginePower", EnginePower);
-                    cmdupdthis.Parameters.AddWithValue("@Description", Description);
-                    cmdupdthis.Parameters.AddWithValue("@BODYTYPE", bodytype);
-                    cmdupdthis.Parameters.AddWithValue("@VehcileYearModified", VehcileYearModified);
+                    sqlCmd.CommandType = CommandType.StoredProcedure;
+                    sqlCmd.Parameters.AddWithValue("@DealerId", DealerId);
+                    sqlCmd.Parameters.AddWithValue("@MMCode", MMCode);
+                    sqlCmd.Parameters.AddWithValue("@VehcileVinNumber", vinnumber);
+                    sqlCmd.Parameters.AddWithValue("@Make", Make);
+                    sqlCmd.Parameters.AddWithValue("@Model", Model);
+                    sqlCmd.Parameters.AddWithValue("@Condition", Condition);
+                    sqlCmd.Parameters.AddWithValue("@Year", Year);
+                    sqlCmd.Parameters.AddWithValue("@Transmission", Transmission);
+                    sqlCmd.Parameters.AddWithValue("@Mileage", Mileage);
+                    sqlCmd.Parameters.AddWithValue("@FuelType", FuelType);
+                    sqlCmd.Parameters.AddWithValue("@Price", Price);
+                    sqlCmd.Parameters.AddWithValue("@Extras", Extras);
+                    sqlCmd.Parameters.AddWithValue("@Comments", Comments);
+                    sqlCmd.Parameters.AddWithValue("@Seats", Seats);
+                    sqlCmd.Parameters.AddWithValue("@Doors", Doors);
+                    sqlCmd.Parameters.AddWithValue("@Colour", Colour);
+                    sqlCmd.Parameters.AddWithValue("@DriveType", DriveType);
+                    sqlCmd.Parameters.AddWithValue("@FuelCapacity", FuelCapacity);
+                    sqlCmd.Parameters.AddWithValue("@EngineCapacity", EngineCapacity);
+                    sqlCmd.Parameters.AddWithValue("@EnginePower", EnginePower);
+                    sqlCmd.Parameters.AddWithValue("@Description", Description);
+                    sqlCmd.Parameters.AddWithValue("@BODYTYPE", bodytype);
+                    sqlCmd.Parameters.AddWithValue("@VehcileYearModified", VehcileYearModified);
                     // The key is produced by the procedure and read back from this output
                     // parameter after execution.
-                    cmdupdthis.Parameters.Add("@VehicleId", SqlDbType.Int);
-                    cmdupdthis.Parameters["@VehicleId"].Direction = ParameterDirection.Output;
-                    cmdupdthis.ExecuteNonQuery();
+                    sqlCmd.Parameters.Add("@VehicleId", SqlDbType.Int);
+                    sqlCmd.Parameters["@VehicleId"].Direction = ParameterDirection.Output;
+                    sqlCmd.ExecuteNonQuery();
                     // The output value goes through ToString before conversion, so a DBNull result
                     // becomes an empty string and Convert.ToInt32 throws FormatException.
-                    VehicleId = Convert.ToInt32(cmdupdthis.Parameters["@VehicleId"].Value.ToString());
+                    VehicleId = Convert.ToInt32(sqlCmd.Parameters["@VehicleId"].Value.ToString());
                 }
             }
             catch (Exception ex)
